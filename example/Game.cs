@@ -11,6 +11,12 @@ public static class Game {
 		Engine.Load(0);
 	}
 
+	// Runs that many frames, the buttons pressed in the first.
+	public static void Run(int frames, params string[] buttons) {
+		Engine.buttons.UnionWith(buttons);
+		for (int i = 0; i < frames; i++) Engine.Step(step);
+	}
+
 	static GameObject Body(string tag, float radius) {
 		var body = new GameObject { tag = tag };
 		body.AddComponent<Collider>().radius = radius;
@@ -77,11 +83,10 @@ public static class Game {
 		Begin();
 		for (string line; (line = System.Console.ReadLine()) != null;) {
 			if (float.TryParse(line, out float seconds))
-				for (int i = 0; i < System.Math.Round(seconds / step); i++) Engine.Step(step);
-			else if (line == "Fire1" || line == "Fire2") {
-				Engine.buttons.Add(line);
-				Engine.Step(step);
-			} else {
+				Run((int)System.Math.Round(seconds / step));
+			else if (line == "Fire1" || line == "Fire2")
+				Run(1, line);
+			else {
 				System.Console.WriteLine($"cannot read '{line}': skipped");
 				continue;
 			}

@@ -1,6 +1,7 @@
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static Game;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
@@ -14,11 +15,6 @@ public class ScriptTests {
 	}
 
 	static T[] All<T>() => Object.FindObjectsOfType<T>();
-
-	static void Run(int frames, params string[] buttons) {
-		Engine.buttons.UnionWith(buttons);
-		for (int i = 0; i < frames; i++) Engine.Step(Game.step);
-	}
 
 	static float Until(System.Func<bool> condition) {
 		for (int frames = 1; frames < 1000; frames++) {
