@@ -34,9 +34,9 @@ public class playerScript : MonoBehaviour {
 	GameObject playerCam;
 
 	/// <summary>
-	/// Uses the field initializers, so both start at 100 unless changed.
+	/// Runs once the inspector's values are set, so both start full.
 	/// </summary>
-	public playerScript () {
+	void Awake () {
 		//Start with full health and magic
 		health = maxHealth;
 		magic = maxMagic;
@@ -88,7 +88,7 @@ public class playerScript : MonoBehaviour {
 		}
 
 		//If we are dead, show gameover and restart level
-		if (health <= 0) StartCoroutine (showGameOver ());
+		if (health <= 0 && !gameOverScreen.enabled) StartCoroutine (showGameOver ());
 	}
 
 	// Show game over and restart

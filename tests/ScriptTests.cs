@@ -102,9 +102,10 @@ public class ScriptTests {
 
 	[Fact]
 	public void PlayerStartsWithFullBarsAndNoGameOver() {
+		player.maxHealth = player.maxMagic = 50;
 		Run(1);
-		Assert.Equal(100, player.healthbar.value);
-		Assert.InRange(player.magicbar.value, 100, 100.1f);
+		Assert.Equal(50, player.healthbar.value);
+		Assert.InRange(player.magicbar.value, 50, 50.1f);
 		Assert.False(player.gameOverScreen.enabled);
 	}
 

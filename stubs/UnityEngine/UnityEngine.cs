@@ -157,7 +157,7 @@ namespace UnityEngine {
 			foreach (var c in scene.ToArray().SelectMany(g => g.components).ToArray()) {
 				if (!c.started) {
 					c.started = true;
-					Send(c, "Start");
+					Send(c, "Awake"); Send(c, "Start");
 				}
 				Send(c, "Update");
 			}
