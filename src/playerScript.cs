@@ -119,9 +119,8 @@ public class playerScript : MonoBehaviour {
 	}
 
 	//Set the health and the health bar
-	public void setHealth(object newHealth){
-		// The argument must be a boxed float; any other type throws on unboxing.
-		health = (float)newHealth;
+	public void setHealth(float newHealth){
+		health = newHealth;
 		healthbar.value = health; 
 	}
 
@@ -149,10 +148,10 @@ public class playerScript : MonoBehaviour {
 	}
 
 	//Set the magic and the magic bar
-	public void setMagic(object newMagic){
+	public void setMagic(float newMagic){
 		
-		// The argument must be a boxed float. Each shot costs 10 and needs more than 10 magic.
-		magic = (float)newMagic;
+		// Each shot costs 10 and needs more than 10 magic.
+		magic = newMagic;
 			magicbar.value = magic; 
 	}
 }
