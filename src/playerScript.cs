@@ -135,7 +135,7 @@ public class playerScript : MonoBehaviour {
 	}
 
 	//fire a projectile with horizAmount variance
-	public void fire(object type, float horizAmount){
+	public void fire(Rigidbody projectile, float horizAmount){
 		
 		//If we have enough magic
 		if (magic > 10 && health > 0) {
@@ -143,7 +143,7 @@ public class playerScript : MonoBehaviour {
 			setMagic(magic - 10);
 
 			//Fire the right projectile
-			Instantiate((Object)type as Object, transform.position + transform.forward*projectileForwardSpawnAmount + Vector3.down*projectileDownwardSpawnAmount + transform.right*horizAmount, playerCam.transform.rotation);
+			Instantiate(projectile, transform.position + transform.forward*projectileForwardSpawnAmount + Vector3.down*projectileDownwardSpawnAmount + transform.right*horizAmount, playerCam.transform.rotation);
 		}
 	}
 
