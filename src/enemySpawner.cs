@@ -25,7 +25,7 @@ public class enemySpawner : MonoBehaviour {
 		waiting = true;
 		yield return new WaitForSeconds (spawnTime);
 		// One clone every spawnTime seconds, placed at the spawner's position and rotation.
-		GameObject enemyClone = (GameObject)Instantiate (whatToSpawn, transform.position, transform.rotation);
+		Instantiate (whatToSpawn, transform.position, transform.rotation);
 		waiting = false;
 	}
 }
